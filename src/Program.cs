@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.Globalization;
+using System.IO;
 using System.Text;
 using Microsoft.FSharp.Collections;
 using Microsoft.FSharp.Core;
@@ -283,6 +284,21 @@ public static partial class Program
         }
     }
 
+    /// <summary>
+    /// Shows an open dialog that proposes the current filename; on OK the file's text goes into the
+    /// input box and its path becomes the filename.
+    /// </summary>
+    public static void opOpen<a>(a _arg1)
+    {
+        OpenFileDialog dialog = new OpenFileDialog();
+        dialog.FileName = Program.filename;
+        if (dialog.ShowDialog() == DialogResult.OK)
+        {
+            ((Control)Program.textBoxInput).Text = File.ReadAllText(dialog.FileName);
+            Program.filename = dialog.FileName;
+        }
+    }
+
     /// <summary>A menu item.</summary>
     public static MenuItem miSave { get { return AppWindow.SaveAsMenuItem; } }
 
@@ -373,6 +389,21 @@ public static partial class Program
             // AppWindow.FileFilter.
             Program.SaveFile(Program.filename, ((Control)Program.textBoxInput).Text);
             return null;
+        }
+    }
+
+    /// <summary>
+    /// Shows a save dialog that proposes the given name; on OK the text is written to the chosen
+    /// path, which becomes the filename.
+    /// </summary>
+    public static void SaveFile(string name, string text)
+    {
+        SaveFileDialog dialog = new SaveFileDialog();
+        dialog.FileName = name;
+        if (dialog.ShowDialog() == DialogResult.OK)
+        {
+            File.WriteAllText(dialog.FileName, text);
+            Program.filename = dialog.FileName;
         }
     }
 
@@ -556,6 +587,14 @@ public static partial class Program
             Program.opAbout<EventArgs>(e);
             return null;
         }
+    }
+
+    /// <summary>
+    /// Shows a message box captioned About that names the program by the window's title.
+    /// </summary>
+    public static void opAbout<a>(a _arg1)
+    {
+        MessageBox.Show(Program.form.Text, "About");
     }
 
     /// <summary>A filename for the notepad.</summary>
