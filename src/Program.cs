@@ -386,7 +386,7 @@ public static partial class Program
         public override Unit Invoke(EventArgs e)
         {
             // The path comes from the filename property, which reads and writes
-            // AppWindow.FileFilter.
+            // AppWindow.FileName.
             Program.SaveFile(Program.filename, ((Control)Program.textBoxInput).Text);
             return null;
         }
@@ -600,9 +600,9 @@ public static partial class Program
     /// <summary>A filename for the notepad.</summary>
     public static string filename
     {
-        // Backed by AppWindow.FileFilter, so setting this property also changes that field.
-        get { return AppWindow.FileFilter; }
-        set { AppWindow.FileFilter = value; }
+        // Backed by AppWindow.FileName, so setting this property also changes that field.
+        get { return AppWindow.FileName; }
+        set { AppWindow.FileName = value; }
     }
 
     /// <summary>A rich text box.</summary>

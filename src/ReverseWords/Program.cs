@@ -34,7 +34,7 @@ namespace ReverseWords
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         internal static MenuItem AboutMenuItem;
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        internal static string FileFilter;
+        internal static string FileName;
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         internal static RichTextBox InputTextBox;
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
@@ -71,7 +71,7 @@ namespace ReverseWords
             Program.mFile.MenuItems.Add(Program.miSave);
             Program.mFile.MenuItems.Add(Program.miExit);
             Program.mHelp.MenuItems.Add(Program.miAbout);
-            FileFilter = "*.txt";
+            FileName = "*.txt";
             InputTextBox = new RichTextBox();
             Program.textBoxInput.Dock = DockStyle.Top;
             Program.textBoxInput.Text = "Hello World";
