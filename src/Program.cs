@@ -43,7 +43,7 @@ public static partial class Program
             IFormattable formattable = result as IFormattable;
             if (formattable != null)
             {
-                return formattable.ToString((string)null, (IFormatProvider)CultureInfo.InvariantCulture);
+                return formattable.ToString(null, CultureInfo.InvariantCulture);
             }
             return result.ToString();
         }
@@ -80,7 +80,7 @@ public static partial class Program
         
         public override StringBuilder Invoke(StringBuilder sb, string elem)
         {
-            return sb.AppendFormat(" {0}", (object)elem);
+            return sb.AppendFormat(" {0}", elem);
         }
     }
     
@@ -187,8 +187,8 @@ public static partial class Program
         /// </summary>
         public override Unit Invoke(EventArgs e)
         {
-            ((Control)Program.textBoxInput).Text = "";
-            ((Control)Program.textBoxOutput).Text = "";
+            Program.textBoxInput.Text = "";
+            Program.textBoxOutput.Text = "";
             return null;
         }
     }
@@ -294,7 +294,7 @@ public static partial class Program
         dialog.FileName = Program.filename;
         if (dialog.ShowDialog() == DialogResult.OK)
         {
-            ((Control)Program.textBoxInput).Text = File.ReadAllText(dialog.FileName);
+            Program.textBoxInput.Text = File.ReadAllText(dialog.FileName);
             Program.filename = dialog.FileName;
         }
     }
@@ -387,7 +387,7 @@ public static partial class Program
         {
             // The path comes from the filename property, which reads and writes
             // AppWindow.FileName.
-            Program.SaveFile(Program.filename, ((Control)Program.textBoxInput).Text);
+            Program.SaveFile(Program.filename, Program.textBoxInput.Text);
             return null;
         }
     }
@@ -626,7 +626,7 @@ public static partial class Program
         
         public override Unit Invoke(EventHandler eventDelegate)
         {
-            ((Control)Program.buttonOutput).Click += eventDelegate;
+            Program.buttonOutput.Click += eventDelegate;
             return null;
         }
     }
@@ -643,7 +643,7 @@ public static partial class Program
         
         public override Unit Invoke(EventHandler eventDelegate)
         {
-            ((Control)Program.buttonOutput).Click -= eventDelegate;
+            Program.buttonOutput.Click -= eventDelegate;
             return null;
         }
     }
@@ -698,7 +698,7 @@ public static partial class Program
         
         public override Unit Invoke(EventArgs e)
         {
-            ((Control)Program.textBoxOutput).Text = Program.reverseWords(((Control)Program.textBoxInput).Text);
+            Program.textBoxOutput.Text = Program.reverseWords(Program.textBoxInput.Text);
             return null;
         }
     }
