@@ -20,11 +20,17 @@ public class ProgramTests : IDisposable
         window = new Thread(() => typeof(Program).Assembly.EntryPoint.Invoke(null, null));
         window.SetApartmentState(ApartmentState.STA);
         window.Start();
-        while (Program.form == previous || !Program.form.IsHandleCreated)
+        // Showing the window already pumps messages, so only the message loop of Application.Run
+        // tells that the window is built.
+        bool running = false;
+        while (!running)
         {
             Thread.Sleep(20);
+            if (Program.form != previous && Program.form.IsHandleCreated)
+            {
+                OnWindow(() => running = Application.MessageLoop);
+            }
         }
-        OnWindow(() => { });
     }
 
     public void Dispose()
