@@ -13,12 +13,6 @@ public static partial class Program
     /// <summary>A form window.</summary>
     public static Form form { get { return AppWindow.MainForm; } }
 
-    internal static Form AuxiliaryForm
-    {
-        get { return AppWindow.HostForm; }
-        set { AppWindow.HostForm = value; }
-    }
-
     /// <summary>Reverses all words in sentence</summary>
 
     public static string reverseWords(string input)

@@ -18,8 +18,6 @@ namespace ReverseWords
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         internal static Form MainForm;
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        internal static Form HostForm;
-        [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         internal static MenuItem FileMenu;
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         internal static MenuItem HelpMenu;
@@ -51,13 +49,12 @@ namespace ReverseWords
         [STAThread]
         public static void Main()
         {
-            HostForm = new Form();
-            Program.AuxiliaryForm.Width = 400;
-            Program.AuxiliaryForm.Height = 300;
-            Program.AuxiliaryForm.Visible = true;
-            Program.AuxiliaryForm.Text = "Sam Example - F# - Reverse Words";
-            Program.AuxiliaryForm.Menu = new MainMenu();
-            MainForm = Program.AuxiliaryForm;
+            MainForm = new Form();
+            Program.form.Width = 400;
+            Program.form.Height = 300;
+            Program.form.Visible = true;
+            Program.form.Text = "Sam Example - F# - Reverse Words";
+            Program.form.Menu = new MainMenu();
             FileMenu = Program.form.Menu.MenuItems.Add("&File");
             HelpMenu = Program.form.Menu.MenuItems.Add("&Help");
             NewMenuItem = new MenuItem("&New");
