@@ -39,8 +39,6 @@ namespace ReverseWords
         internal static RichTextBox OutputTextBox;
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         internal static Button ReverseButton;
-        [DebuggerBrowsable(DebuggerBrowsableState.Never)]
-        internal static int ItemCount;
 
         /// <summary>
         /// Windows Forms needs a single-threaded apartment on the UI thread, for example for
