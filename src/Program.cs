@@ -282,7 +282,7 @@ public static partial class Program
     /// Shows an open dialog that proposes the current filename; on OK the file's text goes into the
     /// input box and its path becomes the filename.
     /// </summary>
-    public static void opOpen<a>(a _arg1)
+    public static void opOpen<a>(a e)
     {
         OpenFileDialog dialog = new OpenFileDialog();
         dialog.FileName = Program.filename;
@@ -586,7 +586,7 @@ public static partial class Program
     /// <summary>
     /// Shows a message box captioned About that names the program by the window's title.
     /// </summary>
-    public static void opAbout<a>(a _arg1)
+    public static void opAbout<a>(a e)
     {
         MessageBox.Show(Program.form.Text, "About");
     }
