@@ -21,16 +21,21 @@ public class ProgramTests : IDisposable
         window.SetApartmentState(ApartmentState.STA);
         window.Start();
         // Showing the window already pumps messages, so only the message loop of Application.Run
-        // tells that the window is built.
+        // tells that the window is built; a window that never reaches it fails instead of hanging.
         bool running = false;
-        while (!running)
+        while (!running && window.IsAlive)
         {
             Thread.Sleep(20);
             if (Program.form != previous && Program.form.IsHandleCreated)
             {
-                OnWindow(() => running = Application.MessageLoop);
+                IAsyncResult check = Program.form.BeginInvoke((Action)(() => running = Application.MessageLoop));
+                while (!check.IsCompleted && window.IsAlive)
+                {
+                    Thread.Sleep(20);
+                }
             }
         }
+        Assert.True(running, "The window's message loop did not start.");
     }
 
     public void Dispose()
